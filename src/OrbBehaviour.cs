@@ -97,7 +97,7 @@ public class OrbBehaviour : NetworkModel {
         spriteOutline.SetOutline(status == 1 ? 6 : 0);
     }
 
-    void OnDesroy()
+    void OnDestroy()
     {
         ClearFromEntity();
     }
