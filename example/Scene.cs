@@ -64,7 +64,7 @@ public static class Scene
         var coin = coinObject.AddComponent<Coin>();
         coin.coinView = Panel("CoinView", coinObject.transform, true);
         coin.coinText = Label("CoinText", coin.coinView.transform);
-        Image selected = Picture("SelectedSkin", menu.transform, "spin/items-t1");
+        Image selected = Picture("SelectedSkin", menu.transform);
         selected.gameObject.AddComponent<SelectedSkin>().selectedSkinImg = selected;
         AddButton("Play", menu.transform, main, "EnterGame");
         foreach (string platform in new[] { "Google", "Facebook", "SinaWeibo", "QQ", "WeChat" })
@@ -121,6 +121,7 @@ public static class Scene
         AddButton("Respawn", respawn.transform, respawnUI, "Respawn");
         AddButton("CancelRespawn", respawn.transform, respawnUI, "CancelRespawn");
         AddButton("Share", respawn.transform, main, "ShowShareChannels");
+        AddButton("HideShare", respawn.transform, respawnUI, "OnShareClick");
         GameObject channels = main.shareChannels = Panel("ShareChannels", canvas, false);
         var share = channels.AddComponent<ShareUI>();
         foreach (string platform in new[] { "WeChat", "WeChatMoments", "QQ", "SinaWeibo", "Facebook" })

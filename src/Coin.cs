@@ -15,6 +15,11 @@ public class Coin : MonoBehaviour
 		AssemblyCSharp.ModuleSignal.LoginStatusChanged.AddListener(UpdateLoginStatus);
 	}
 
+	private void OnDestroy()
+	{
+		AssemblyCSharp.ModuleSignal.LoginStatusChanged.RemoveListener(UpdateLoginStatus);
+	}
+
 	private void Update()
 	{
 		if (isLogin)

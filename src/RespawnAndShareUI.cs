@@ -24,6 +24,7 @@ public class RespawnAndShareUI : ShareUI
 
 	void Awake()
 	{
+		base.Awake();
 		gameBehavior = Camera.main.GetComponent<GameMainController>();
 	}
 		void OnEnable()

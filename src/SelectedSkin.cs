@@ -8,6 +8,7 @@ public class SelectedSkin : MonoBehaviour {
     // Use this for initialization
     void Start () {
         this.selectedSkinItemId = AssemblyCSharp.UserModule.Instance.CurrentItemId;
+        SetSelectedSkinImg();
     }
 	
 	// Update is called once per frame

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class ShareUI : MonoBehaviour
 {
 	private GameMainController gameBehavior;
-	private void Awake()
+	protected void Awake()
 	{
 		gameBehavior = Camera.main.GetComponent<GameMainController>();
 	}

@@ -100,6 +100,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            if (destroyed) throw new InvalidOperationException("The GameObject " + name + " has been destroyed but is still being accessed.");
             if (activeSelf == value) return;
             bool was = activeInHierarchy;
             activeSelf = value;

@@ -127,6 +127,10 @@ public class AccountTests : GameTest
         Assert.Equal("", PlayerPrefs.GetString(UserModule.LOCAL_USER_INFO));
         Assert.Equal(new[] { 1, 7 }, Mine());
         Assert.Null(Find("CoinView"));
+        Host.Clear();
+        Scene.Build();
+        SignIn();
+        Assert.NotNull(Find("CoinView"));
     }
 
     [Fact]
@@ -137,6 +141,9 @@ public class AccountTests : GameTest
         Assert.Equal(900, UserModule.Instance.NextLevelBoundary);
         Assert.Equal(500, UserModule.Instance.RequireExperence);
         Assert.Equal(250, UserModule.Instance.ProgressExperence);
+        SignIn();
+        Run("click Logout");
+        Assert.Equal((0, 100, 100), (UserModule.Instance.CurrentLevelBoundary, UserModule.Instance.NextLevelBoundary, UserModule.Instance.RequireExperence));
     }
 
     [Fact]
@@ -155,6 +162,7 @@ public class AccountTests : GameTest
     [Fact]
     public void TheSelectedSkinPictureFollowsTheCurrentItem()
     {
+        Assert.Equal("items-t1", Sprite("SelectedSkin"));
         UserModule.Instance.CurrentItemId = 2;
         Run("frames 1");
         Assert.Equal("items-t2", Sprite("SelectedSkin"));

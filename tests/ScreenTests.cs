@@ -165,6 +165,8 @@ public class ScreenTests : GameTest
         Assert.Contains("ShareSDK: share to QQ", log.ToString());
         Run("click CloseShare");
         Assert.Null(Find("ShareChannels"));
+        Run("click Share", "click HideShare");
+        Assert.Null(Find("ShareChannels"));
     }
 
     [Fact]

@@ -141,7 +141,8 @@ namespace AssemblyCSharp
                 RequireExperence = 100;
                 return;
             }
-            int level = Me.level;
+            // The placeholder user has level 0 and counts as level 1.
+            int level = Math.Max(Me.level, 1);
             // Boundaries are (10·(level−1))² and (10·level)². For level 3 they are 400 and 900, so
             // 500 is required, and 650 experience gives a progress of 250.
             CurrentLevelBoundary = (int) Mathf.Pow((level - 1) * 10, 2);
