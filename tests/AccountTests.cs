@@ -139,11 +139,11 @@ public class AccountTests : GameTest
         UserModule.Instance.UpdateUserInfo(new User { level = 3, experience = 650 });
         Assert.Equal(400, UserModule.Instance.CurrentLevelBoundary);
         Assert.Equal(900, UserModule.Instance.NextLevelBoundary);
-        Assert.Equal(500, UserModule.Instance.RequireExperence);
-        Assert.Equal(250, UserModule.Instance.ProgressExperence);
+        Assert.Equal(500, UserModule.Instance.RequireExperience);
+        Assert.Equal(250, UserModule.Instance.ProgressExperience);
         SignIn();
         Run("click Logout");
-        Assert.Equal((0, 100, 100), (UserModule.Instance.CurrentLevelBoundary, UserModule.Instance.NextLevelBoundary, UserModule.Instance.RequireExperence));
+        Assert.Equal((0, 100, 100), (UserModule.Instance.CurrentLevelBoundary, UserModule.Instance.NextLevelBoundary, UserModule.Instance.RequireExperience));
     }
 
     [Fact]

@@ -15,21 +15,21 @@ namespace AssemblyCSharp
         /// <summary>
         /// Shared placeholder user with an empty name, used before login and after logout.
         /// </summary>
-        private static User Emptry;
+        private static User EmptyUser;
         private static UserModule _instance;
         
         private UserModule()
         {
-            Emptry = new User();
-            Emptry.name = string.Empty;
-            Me = Emptry;
+            EmptyUser = new User();
+            EmptyUser.name = string.Empty;
+            Me = EmptyUser;
             IsLogin = false;
             CurrentItemId = DEFAULT_ITEM_ID;
         }
-        public int ProgressExperence {
+        public int ProgressExperience {
             get; private set;
         }
-        public int RequireExperence {
+        public int RequireExperience {
             get; private set;
         }
         public int CurrentLevelBoundary {
@@ -127,18 +127,18 @@ namespace AssemblyCSharp
             // Me and the experience values are set before dispatch so listeners such as ShopModule
             // read the new state. Persisting comes last.
             Me = user;
-            CalaculateExperience();
+            CalculateExperience();
             ModuleSignal.UserInfoUpdate.Dispatch(user);
             StoreUserInfo(user);
         }
 
-        void CalaculateExperience () {
+        void CalculateExperience () {
             // With no user, the level 1 span of 0 to 100 is assumed.
             if(Me == null){
                 CurrentLevelBoundary = 0;
                 NextLevelBoundary = 0;
-                ProgressExperence = 0;
-                RequireExperence = 100;
+                ProgressExperience = 0;
+                RequireExperience = 100;
                 return;
             }
             // The placeholder user has level 0 and counts as level 1.
@@ -147,8 +147,8 @@ namespace AssemblyCSharp
             // 500 is required, and 650 experience gives a progress of 250.
             CurrentLevelBoundary = (int) Mathf.Pow((level - 1) * 10, 2);
             NextLevelBoundary = (int) Mathf.Pow(level * 10, 2);
-            ProgressExperence = Me.experience - CurrentLevelBoundary;
-            RequireExperence = NextLevelBoundary - CurrentLevelBoundary;
+            ProgressExperience = Me.experience - CurrentLevelBoundary;
+            RequireExperience = NextLevelBoundary - CurrentLevelBoundary;
         }
 
         public void GetUser(ApiCallback<User> cb = null){
@@ -208,7 +208,7 @@ namespace AssemblyCSharp
             }
             // Dispatching the placeholder rebuilds the owned list. UpdateUserInfo has just cached
             // the placeholder, so the cache is then deleted.
-            UpdateUserInfo(Emptry);
+            UpdateUserInfo(EmptyUser);
             IsLogin = false;
             StoreUserInfo(null);
             ModuleSignal.LoginStatusChanged.Dispatch(false);
