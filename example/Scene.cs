@@ -72,16 +72,16 @@ public static class Scene
             AddButton("Login" + platform, menu.transform, main, "Login", platform);
         }
         AddButton("Logout", menu.transform, main, "Logout");
-        AddButton("GetSkin", menu.transform, main, "ShowGetSkinPannel");
+        AddButton("GetSkin", menu.transform, main, "ShowGetSkinPanel");
 
         // Skin shop.
         GameObject shopObject = Panel("SkinShop", canvas, true);
         var shop = shopObject.AddComponent<SkinShopUI>();
-        shop.shopPannel = Panel("ShopPanel", shopObject.transform, false);
-        shop.skinList = Panel("SkinList", shop.shopPannel.transform, true).transform;
+        shop.shopPanel = Panel("ShopPanel", shopObject.transform, false);
+        shop.skinList = Panel("SkinList", shop.shopPanel.transform, true).transform;
         shop.skinListItemPrefab = itemPrefab;
         shop.obtainItemDialogPrefab = dialogPrefab;
-        AddButton("CloseShop", shop.shopPannel.transform, shop, "HideSkinShop");
+        AddButton("CloseShop", shop.shopPanel.transform, shop, "HideSkinShop");
         AddButton("Shop", menu.transform, shop, "ShowSkinShop");
 
         // In game.
@@ -131,12 +131,12 @@ public static class Scene
         AddButton("CloseShare", channels.transform, share, "OnShareClick");
 
         // Panels.
-        GameObject recommend = main.recommendPannel = Panel("Recommend", canvas, false);
+        GameObject recommend = main.recommendPanel = Panel("Recommend", canvas, false);
         var recommendUI = recommend.AddComponent<RecommendUI>();
         recommendUI.OKBtn = AddButton("GetRecommended", recommend.transform, recommendUI, "bugItemRecommend").gameObject;
         AddButton("EnterSkinCode", recommend.transform, recommendUI, "showGetUI");
         recommendUI.cancelBtn = AddButton("CloseRecommend", recommend.transform, recommendUI, "HideRecommend").gameObject;
-        GameObject getSkin = main.getSkinPannel = Panel("GetSkinPanel", canvas, false);
+        GameObject getSkin = main.getSkinPanel = Panel("GetSkinPanel", canvas, false);
         var getSkinUI = getSkin.AddComponent<GetWeChatSkinUI>();
         getSkinUI.errorMessageUIPrefab = errorPrefab;
         getSkinUI.inputText = Panel("Code", getSkin.transform, true).AddComponent<InputField>();

@@ -13,8 +13,8 @@ public class GameMainController : MonoBehaviour
     public GameObject inGameUI;
     public RespawnAndShareUI respawnUI;
     public GameObject shareChannels;
-    public GameObject getSkinPannel;
-    public GameObject recommendPannel;
+    public GameObject getSkinPanel;
+    public GameObject recommendPanel;
     public OrbBehaviour orbPrefab;
     public Transform orbs;
 
@@ -78,24 +78,24 @@ public class GameMainController : MonoBehaviour
         shareChannels.SetActive(false);
     }
 
-    public void ShowGetSkinPannel()
+    public void ShowGetSkinPanel()
     {
-        getSkinPannel.SetActive(true);
+        getSkinPanel.SetActive(true);
     }
 
-    public void HideGetSkinPannel()
+    public void HideGetSkinPanel()
     {
-        getSkinPannel.SetActive(false);
+        getSkinPanel.SetActive(false);
     }
 
-    public void ShowRecommendPannel()
+    public void ShowRecommendPanel()
     {
-        recommendPannel.SetActive(true);
+        recommendPanel.SetActive(true);
     }
 
-    public void HideRecommendPannel()
+    public void HideRecommendPanel()
     {
-        recommendPannel.SetActive(false);
+        recommendPanel.SetActive(false);
     }
 
     private void OnPlayerUpdated(Entity tick, uint rank)

@@ -149,7 +149,7 @@ public class RespawnAndShareUI : ShareUI
         int isFirstTime = GameModule.Instance.GetFirstTimeInShop();
 
 		if (isFirstTime == 0) {
-            gameBehavior.ShowRecommendPannel();
+            gameBehavior.ShowRecommendPanel();
             // 存储第一次进入商店
             GameModule.Instance.RestoreFirstTimeInShop(1);
 		}

@@ -148,7 +148,7 @@ public class ScreenTests : GameTest
     [Fact]
     public void TheRecommendationGetsItem69OrOpensTheSkinCodePanel()
     {
-        Camera.main.GetComponent<GameMainController>().ShowRecommendPannel();
+        Camera.main.GetComponent<GameMainController>().ShowRecommendPanel();
         Run("click GetRecommended");
         Assert.Contains("OpenURL https://www.taptap.com/app/APP_ID", log.ToString());
         Assert.True(ShopModule.Instance.IsOwner(69));

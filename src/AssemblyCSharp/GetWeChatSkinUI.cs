@@ -25,7 +25,7 @@ namespace AssemblyCSharp
 		}
 		public void HideUI()
 		{
-			gameBehavior.HideGetSkinPannel();
+			gameBehavior.HideGetSkinPanel();
 		}
 
 		public void GetSkinBtn()
@@ -40,7 +40,7 @@ namespace AssemblyCSharp
 			{
 				UserModule.Instance.BuyItem(70, new ApiCallback<Item>(BuyCallback));
 				ShowErrorMessage("获取成功！");
-				gameBehavior.HideGetSkinPannel();
+				gameBehavior.HideGetSkinPanel();
 			}
 			else {
 				ShowErrorMessage("获取码错误，请关注微信公众号！");

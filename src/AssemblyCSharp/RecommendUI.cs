@@ -32,7 +32,7 @@ namespace AssemblyCSharp
 
 		public void showGetUI()
 		{
-			gameBehavior.ShowGetSkinPannel();
+			gameBehavior.ShowGetSkinPanel();
 		}
 
 		public void BuyCallback(Exception err, Item item)
@@ -41,7 +41,7 @@ namespace AssemblyCSharp
 
 		public void HideRecommend()
 		{
-			gameBehavior.HideRecommendPannel();
+			gameBehavior.HideRecommendPanel();
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace AssemblyCSharp
 	/// </summary>
 	public class SkinShopUI : MonoBehaviour
 	{
-		public GameObject shopPannel;
+		public GameObject shopPanel;
 		public Transform skinList;
 		public SkinListItem skinListItemPrefab;
 		public ObtainItemDialog obtainItemDialogPrefab;
@@ -55,12 +55,12 @@ namespace AssemblyCSharp
 
 		public void ShowSkinShop()
 		{
-			shopPannel.SetActive(true);
+			shopPanel.SetActive(true);
 		}
 
 		public void HideSkinShop()
 		{
-			shopPannel.SetActive(false);
+			shopPanel.SetActive(false);
 		}
 
 		public void RefreshSkinShop()
