@@ -5,7 +5,7 @@ public class ImageShake : MonoBehaviour {
     private float yMove;
     private float ySpeed;
     private float rotaZ;
-    bool flag;
+    bool movingDown;
 
     // Use this for initialization
     void Start () {
@@ -16,12 +16,12 @@ public class ImageShake : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if (this.yMove <= 10f && !flag) {  //up
+        if (this.yMove <= 10f && !movingDown) {  //up
             this.yMove += this.ySpeed;
             this.transform.localPosition += new Vector3(0f, ySpeed, 0f);
             if (this.yMove > 10f)
             {
-               flag = true;
+               movingDown = true;
             }
             transform.Rotate(new Vector3(0f, 0f, this.rotaZ));
         } else {
@@ -29,7 +29,7 @@ public class ImageShake : MonoBehaviour {
             this.transform.localPosition -= new Vector3(0f, ySpeed, 0f);
             if(this.yMove <= 0f)
             {
-                flag = false;
+                movingDown = false;
             }
             transform.Rotate(new Vector3(0f, 0f, -this.rotaZ));
         }

@@ -53,8 +53,8 @@ public class RespawnAndShareUI : ShareUI
 		rpm.text = tick.maxDots.Value.ToString();
 		kill.text = tick.kills.Value.ToString();
 
-			long timeAlieTimestamp = Next.Game.Game.currentGame.world.GetReplicator().GetMsSinceTick(tick.spawnTick.Value, true);
-			TimeSpan ts = TimeSpan.FromMilliseconds(timeAlieTimestamp);
+			long timeAliveMilliseconds = Next.Game.Game.currentGame.world.GetReplicator().GetMsSinceTick(tick.spawnTick.Value, true);
+			TimeSpan ts = TimeSpan.FromMilliseconds(timeAliveMilliseconds);
 
 			if (ts.Hours == 0)
 			{

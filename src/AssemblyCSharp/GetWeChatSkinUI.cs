@@ -47,10 +47,10 @@ namespace AssemblyCSharp
 			}
 		}
 
-		private void ShowErrorMessage(string errorMssage)
+		private void ShowErrorMessage(string errorMessage)
 		{
 			ErrorMessage error = UnityEngine.Object.Instantiate<ErrorMessage>(errorMessageUIPrefab, GameObject.Find("Canvas").gameObject.transform);
-			error.SetErrorMessageText(errorMssage);
+			error.SetErrorMessageText(errorMessage);
 			error.transform.SetAsLastSibling();
 			UnityEngine.Object.Destroy(error.gameObject, 1);
 		}

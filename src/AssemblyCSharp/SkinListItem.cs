@@ -150,8 +150,8 @@ namespace AssemblyCSharp
 			{
 				ChangeSpinBackground(true);
 				SetButtonText(string.Empty,false);
-				var recTransform = btn.GetComponent<RectTransform>();
-				recTransform.sizeDelta = new Vector2(48, 48);
+				var rectTransform = btn.GetComponent<RectTransform>();
+				rectTransform.sizeDelta = new Vector2(48, 48);
 				SetButtonImg(btn, "ic_item_checked");
 				btn.enabled = false;
 			}
@@ -171,7 +171,7 @@ namespace AssemblyCSharp
 			}
 			else
 			{
-				HidBuyButton();
+				HideBuyButton();
 			}
 		}
 
@@ -229,10 +229,10 @@ namespace AssemblyCSharp
 		
 		}
 
-		private void ShowErrorMessage(string errorMssage)
+		private void ShowErrorMessage(string errorMessage)
 		{
 			ErrorMessage error = UnityEngine.Object.Instantiate<ErrorMessage>(errorMessageUIPrefab, GameObject.Find("Canvas").gameObject.transform);
-			error.SetErrorMessageText(errorMssage);
+			error.SetErrorMessageText(errorMessage);
 			error.transform.SetAsLastSibling();
 			UnityEngine.Object.Destroy(error.gameObject, 3);
 		}
@@ -349,7 +349,7 @@ namespace AssemblyCSharp
 			buyButton.SetActive(true);
 		}
 
-		private void HidBuyButton()
+		private void HideBuyButton()
 		{
 			GameObject buyButton = spinBuyButton.GetComponent<Button>().gameObject;
 			buyButton.SetActive(false);
