@@ -21,8 +21,7 @@ public class SelectedSkin : MonoBehaviour {
     }
 
     private void SetSelectedSkinImg() {
-        Sprite spriteItem = new Sprite();
-        spriteItem = Resources.Load("TextureAssets/spin/items-t" + this.selectedSkinItemId, typeof(Sprite)) as Sprite;
+        Sprite spriteItem = Resources.Load("TextureAssets/spin/items-t" + this.selectedSkinItemId, typeof(Sprite)) as Sprite;
         if(spriteItem == null)
         {
             spriteItem = Resources.Load("TextureAssets/spin/items-t1" , typeof(Sprite)) as Sprite;

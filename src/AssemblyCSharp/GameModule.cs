@@ -66,8 +66,7 @@ namespace AssemblyCSharp{
         }
 
         public int GetBGMusic(){
-            int open = PlayerPrefs.GetInt(LOCAL_AUDIO_KEY);
-            return open;
+            return PlayerPrefs.GetInt(LOCAL_AUDIO_KEY);
         }
 
         public void RestoreFirstTime(int first){
@@ -75,8 +74,7 @@ namespace AssemblyCSharp{
         }
 
         public int GetFirstTime(){
-            int first = PlayerPrefs.GetInt(LOCAL_PLAYER_FIRST);
-            return first;
+            return PlayerPrefs.GetInt(LOCAL_PLAYER_FIRST);
         }
 
         public void RestoreFirstTimeInShop(int first){
@@ -84,8 +82,7 @@ namespace AssemblyCSharp{
         }
 
         public int GetFirstTimeInShop(){
-            int first = PlayerPrefs.GetInt(LOCAL_FIRST_IN_SHOP);
-            return first;
+            return PlayerPrefs.GetInt(LOCAL_FIRST_IN_SHOP);
         }
         
     }

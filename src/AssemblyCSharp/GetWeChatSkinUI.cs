@@ -38,7 +38,7 @@ namespace AssemblyCSharp
 			}
 			if (code.Equals("3177"))
 			{
-				UserModule.Instance.BuyItem(70, new ApiCallback<Item>(BuyCallback));
+				UserModule.Instance.BuyItem(70, BuyCallback);
 				ShowErrorMessage("获取成功！");
 				gameBehavior.HideGetSkinPanel();
 			}

@@ -27,7 +27,7 @@ namespace AssemblyCSharp
 		public void bugItemRecommend()
 		{
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(69, new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(69, BuyCallback);
 		}
 
 		public void showGetUI()

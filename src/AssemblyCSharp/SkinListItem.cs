@@ -177,8 +177,7 @@ namespace AssemblyCSharp
 
 		private void SetButtonImg(Button btn, string btnImgName)
 		{
-			Sprite bg = new Sprite();
-			bg = Resources.Load("TextureAssets/" + btnImgName, typeof(Sprite)) as Sprite;
+			Sprite bg = Resources.Load("TextureAssets/" + btnImgName, typeof(Sprite)) as Sprite;
 			btn.image.sprite = bg;
 		}
 
@@ -212,18 +211,18 @@ namespace AssemblyCSharp
 					break;
 				case 67:
 					Application.OpenURL("https://www.taptap.com/app/APP_ID");
-					UserModule.Instance.BuyItem(67, new ApiCallback<Item>(BuyCallback));
+					UserModule.Instance.BuyItem(67, BuyCallback);
 					break;
 				case 69:
 					Application.OpenURL("https://www.taptap.com/app/APP_ID");
-					UserModule.Instance.BuyItem(69, new ApiCallback<Item>(BuyCallback));
+					UserModule.Instance.BuyItem(69, BuyCallback);
 					break;
 				case 70:
 					Application.OpenURL("https://www.taptap.com/app/APP_ID");
-					UserModule.Instance.BuyItem(70, new ApiCallback<Item>(BuyCallback));
+					UserModule.Instance.BuyItem(70, BuyCallback);
 					break;
 				default:
-					UserModule.Instance.BuyItem(itemId, new ApiCallback<Item>(BuyCallback));
+					UserModule.Instance.BuyItem(itemId, BuyCallback);
 					break;
 			}
 		
@@ -250,7 +249,7 @@ namespace AssemblyCSharp
 			}
 			if (err != null)
 			{
-				ShowErrorMessage(err.Message.ToString());
+				ShowErrorMessage(err.Message);
 			}
 			else
 			{
@@ -277,7 +276,7 @@ namespace AssemblyCSharp
 			}
 
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(itemId, new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(itemId, BuyCallback);
 		}
 
 		private void TwitterTweet()
@@ -289,7 +288,7 @@ namespace AssemblyCSharp
 			}
 
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(itemId,new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(itemId,BuyCallback);
 		}
 		
 		private void FacebookLike()
@@ -301,7 +300,7 @@ namespace AssemblyCSharp
 			}
 
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(itemId,new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(itemId,BuyCallback);
 		}
 
 		private void YoutubeSubscribe()
@@ -312,7 +311,7 @@ namespace AssemblyCSharp
 				UnityEngine.Object.Destroy(loadingUI);
 			}
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(itemId,new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(itemId,BuyCallback);
 		}
 
 		private void DiscordJoin()
@@ -323,7 +322,7 @@ namespace AssemblyCSharp
 				UnityEngine.Object.Destroy(loadingUI);
 			}
 			Application.OpenURL("https://www.taptap.com/app/APP_ID");
-			UserModule.Instance.BuyItem(itemId,new ApiCallback<Item>(BuyCallback));
+			UserModule.Instance.BuyItem(itemId,BuyCallback);
 		}
 
 		private void SetSpinBuyButtonCoinText()
@@ -375,8 +374,7 @@ namespace AssemblyCSharp
 			{
 				imgName = "bg_itemcase_checked";
 			}
-			Sprite bg = new Sprite();
-			bg = Resources.Load("TextureAssets/" + imgName, typeof(Sprite)) as Sprite;
+			Sprite bg = Resources.Load("TextureAssets/" + imgName, typeof(Sprite)) as Sprite;
 			spinBackgroundImg.sprite = bg;
 		}
 

@@ -68,10 +68,7 @@ namespace AssemblyCSharp
             }
             // JSON parsing runs off the main thread. ObserveOnMainThread brings the result back
             // before state, signals and PlayerPrefs are touched.
-            Observable.Start(() => {
-                User userInfo = fastJSON.JSON.ToObject<User>(lui);
-                return userInfo;
-            }).ObserveOnMainThread().Subscribe((User user) =>{
+            Observable.Start(() => fastJSON.JSON.ToObject<User>(lui)).ObserveOnMainThread().Subscribe((User user) =>{
                 if(user == null){
                     Debug.LogWarning("local user info failed");
                     return;
